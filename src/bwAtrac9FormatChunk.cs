@@ -30,9 +30,9 @@ namespace Wavelib
             this.ExtensionSize = br.ReadUInt16();
             this.SamplesPerBlock = br.ReadUInt16();
             this.ChannelMask = br.ReadUInt32();
-            // The reads below take 34 bytes in total (2 + 2 + 4 + 14 + 4 + 4 + 4), counted from
-            // the start of the extra format bytes.
-            this.SubFormat = br.ReadBytes(14);
+            // The reads below take 36 bytes in total (2 + 2 + 4 + 16 + 4 + 4 + 4), counted from
+            // the start of the extra format bytes: the whole of them.
+            this.SubFormat = br.ReadBytes(16);
             this.VersionInfo = br.ReadUInt32();
             this.ConfigData = br.ReadBytes(4);
             this.Reserved = br.ReadUInt32();

@@ -57,7 +57,7 @@ namespace Wavelib
         {
             // Write the four-byte ASCII chunk identifier.
             bw.Write(System.Text.Encoding.ASCII.GetBytes("fact"), 0, 4);
-            bw.Write(20);
+            bw.Write(12);
             bw.Write(NumberSamples);
             bw.Write(OverlapDelaySamples);
             bw.Write(EncoderDelaySamples);

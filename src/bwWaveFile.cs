@@ -617,6 +617,16 @@ namespace Wavelib
             m_Chunks.Add(sample);
             m_ChunkLookup.Add(sig, sample);
             break;
+          case "fact":
+            bwFactChunk fact = new bwFactChunk(r, size);
+            m_Chunks.Add(fact);
+            m_ChunkLookup.Add(sig, fact);
+            break;
+          case "ixml":
+            bwXmlChunk xml = new bwXmlChunk(r, size);
+            m_Chunks.Add(xml);
+            m_ChunkLookup.Add(sig, xml);
+            break;
 
           case "rave":
             bwRaveChunk build = new bwRaveChunk(sig, r, size);
