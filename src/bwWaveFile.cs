@@ -502,7 +502,8 @@ namespace Wavelib
 
       #region Load the file and check the RIFF/WAVE headers
 
-      BinaryReader r = new BinaryReader(new FileStream(fileName, FileMode.Open, FileAccess.Read));
+      // Disposed when Load returns or throws, so a rejected file is not left open.
+      using BinaryReader r = new BinaryReader(new FileStream(fileName, FileMode.Open, FileAccess.Read));
 
       // Check there's a valid RIFF header (fourCC RIFF and 8 bytes of data)
       string sig = Encoding.ASCII.GetString(r.ReadBytes(4));

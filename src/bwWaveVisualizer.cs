@@ -164,7 +164,8 @@ namespace Wavelib
 
 			float scaleFactor = 1f;
 
-			g.FillRectangle( new SolidBrush(Color.FromArgb(240,240,255)), 0, 0, visBounds.Width, visBounds.Height);
+			using (SolidBrush background = new SolidBrush(Color.FromArgb(240,240,255)))
+				g.FillRectangle(background, 0, 0, visBounds.Width, visBounds.Height);
 			
 			// create a graphicspath object to represent the waveform
 			GraphicsPath gp = new GraphicsPath();
@@ -239,8 +240,11 @@ namespace Wavelib
 			g.DrawLine(p, 0, (float)visBounds.Height/2, visBounds.Width, (float)visBounds.Height/2);
 			g.DrawPath(Pens.CornflowerBlue, gp);
 
-			g.DrawString("Loop point (showing " + (halfWindow*2) + " samples)", 
-				new Font("Tahoma", 8), Brushes.Gray, 5, visBounds.Height-20);
+			using (Font font = new Font("Tahoma", 8))
+				g.DrawString("Loop point (showing " + (halfWindow*2) + " samples)", 
+					font, Brushes.Gray, 5, visBounds.Height-20);
+			p.Dispose();
+			gp.Dispose();
 		}
 
 		/// <summary>
@@ -259,7 +263,8 @@ namespace Wavelib
 
 			// Only the span covered by samples gets the background; past the last sample the area
 			// is left unpainted.
-			g.FillRectangle( new SolidBrush(Color.FromArgb(240,240,255)), 0, 0, (int)(((float)(m_data.NumSamples-XOffset))*XScale), visBounds.Height);
+			using (SolidBrush background = new SolidBrush(Color.FromArgb(240,240,255)))
+				g.FillRectangle(background, 0, 0, (int)(((float)(m_data.NumSamples-XOffset))*XScale), visBounds.Height);
 			
 			// now we step along the sample data
 			for(int i=XOffset;i<m_data.NumSamples;i+=10) // sample step is 10 for speed
@@ -295,6 +300,7 @@ namespace Wavelib
 			}
 
 			g.DrawPath(p, gp);
+			gp.Dispose();
 
 			g.DrawLine(p,(float)0, (float)visBounds.Height/2, visBounds.Width, visBounds.Height/2);
 
@@ -316,8 +322,11 @@ namespace Wavelib
 				// For example, XZoom 1.5 shows as 150%.
 				float ZoomToPercentage = 100*XZoom;
 
-				g.DrawString(ZoomToPercentage + "%", new Font("Tahoma", 8), new SolidBrush(Color.Gray), 5, visBounds.Height-20);
-				g.DrawString(m_waveFile.GetDescription(), new Font("Tahoma", 8), new SolidBrush(Color.Gray), 50, visBounds.Height-20);
+				using (Font font = new Font("Tahoma", 8))
+				{
+					g.DrawString(ZoomToPercentage + "%", font, Brushes.Gray, 5, visBounds.Height-20);
+					g.DrawString(m_waveFile.GetDescription(), font, Brushes.Gray, 50, visBounds.Height-20);
+				}
 			}
 		}
 	}

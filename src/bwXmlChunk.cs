@@ -29,8 +29,8 @@ namespace Wavelib
 
         public bwXmlChunk(BinaryReader br, int length)
         {
-            // Reads exactly length bytes as UTF-8; a short stream yields fewer bytes than length.
-            m_XmlString = Encoding.UTF8.GetString(br.ReadBytes(length), 0, length);
+            // Reads up to length bytes as UTF-8; a short stream yields fewer bytes, all decoded.
+            m_XmlString = Encoding.UTF8.GetString(br.ReadBytes(length));
         }
 
         public bwXmlChunk(XDocument xmlContent)
@@ -41,8 +41,8 @@ namespace Wavelib
 
         public void Serialise(BinaryWriter bw)
         {
-            // Write Chunk type identifier: "ixml"
-            byte[] b = Encoding.ASCII.GetBytes("ixml");
+            // Write Chunk type identifier: "iXML"
+            byte[] b = Encoding.ASCII.GetBytes("iXML");
             bw.Write(b);
 
             //Determine XML content string

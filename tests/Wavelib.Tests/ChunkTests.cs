@@ -41,7 +41,7 @@ namespace Wavelib.Tests
 
             bwWaveFile loaded = new bwWaveFile(Save(wave));
 
-            Assert.Equal("b", Assert.IsType<bwXmlChunk>(loaded.GetChunk("ixml")).Content.Root.Element("NOTE").Value);
+            Assert.Equal("b", Assert.IsType<bwXmlChunk>(loaded.GetChunk("iXML")).Content.Root.Element("NOTE").Value);
         }
 
         [Fact]
@@ -52,7 +52,7 @@ namespace Wavelib.Tests
 
             string saved = Encoding.UTF8.GetString(System.IO.File.ReadAllBytes(Save(wave)));
 
-            Assert.Contains("ixml" + Encoding.ASCII.GetString(BitConverter.GetBytes(xml.Length)) + xml, saved);
+            Assert.Contains("iXML" + Encoding.ASCII.GetString(BitConverter.GetBytes(xml.Length)) + xml, saved);
         }
 
         [Fact]
