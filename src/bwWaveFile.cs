@@ -153,7 +153,7 @@ namespace Wavelib
     }
 
     /// <summary>A default constructor - gives a wavefile with no chunks</summary>
-    public bwWaveFile() : this((string)null, true, false)
+    public bwWaveFile() : this(null, true, false)
     {
     }
 
@@ -319,9 +319,8 @@ namespace Wavelib
       // through Markers therefore loses them too.
       foreach (bwMarker mark in m_Markers)
       {
-        bwMarker testMarker = (bwMarker)mark;
-        if (testMarker.Position >= this.Data.NumSamples)
-          faultyRegions.Add(testMarker);
+        if (mark.Position >= this.Data.NumSamples)
+          faultyRegions.Add(mark);
       }
 
       foreach (bwMarker mark in faultyRegions)
@@ -393,7 +392,7 @@ namespace Wavelib
     {
       // Truncates toward zero. For example, 22050 samples at 44100 Hz gives 500 ms. A float holds
       // integers exactly only up to 16777216, so larger sample counts are rounded first.
-      return (uint)(((float)samples / (float)Format.SampleRate) * 1000);
+      return (uint)(((float)samples / Format.SampleRate) * 1000);
     }
 
     /// <summary>
@@ -404,7 +403,7 @@ namespace Wavelib
     public uint ConvertMsToSamples(uint ms)
     {
       // For example, 250 ms at 48000 Hz gives 12000 samples. The result is truncated.
-      return (uint)(((float)ms / (float)1000) * Format.SampleRate);
+      return (uint)((ms / 1000f) * Format.SampleRate);
     }
 
 
@@ -419,9 +418,9 @@ namespace Wavelib
       ArrayList chunksToBeRemoved = new ArrayList();
       #region ADTL Chunks
       bool foundADTL = false;
-      foreach (Object documentFragment in m_Chunks)
+      foreach (Object fragment in m_Chunks)
       {
-        bwListChunk listChunk = documentFragment as bwListChunk;
+        bwListChunk listChunk = fragment as bwListChunk;
         if (listChunk != null && listChunk.ListType == "adtl")
         {
           foundADTL = true;
@@ -470,9 +469,9 @@ namespace Wavelib
         bwCueChunk cue = (bwCueChunk)m_ChunkLookup["cue "];
         if (cue != null)
         {
-          foreach (bwCuePoint chunk in cue.CuePoints)
+          foreach (bwCuePoint point in cue.CuePoints)
           {
-            Markers.Add(new bwMarker("" + chunk.Id, chunk.SampleOffset));
+            Markers.Add(new bwMarker("" + point.Id, point.SampleOffset));
           }
         }
       }
@@ -630,7 +629,7 @@ namespace Wavelib
             break;
 
           case "rave":
-            bwRaveChunk build = new bwRaveChunk(sig, r, size);
+            new bwRaveChunk(sig, r, size);
             break;
 
           case "xarb":
@@ -722,15 +721,15 @@ namespace Wavelib
         }
 
         // Add a new cue point
-        bwCuePoint cue1 = new bwCuePoint();
-          // Both the cue position and the sample offset are the marker's sample position.
-          cue1.Position = (uint)marker.Position;
-        cue1.Id = id++;
-        cue1.DataChunkId = "data";
-        cue1.BlockStart = 0;
-        cue1.ChunkStart = 0;
-        cue1.SampleOffset = (uint)marker.Position;
-        cues.Add(cue1);
+        bwCuePoint point = new bwCuePoint();
+        // Both the cue position and the sample offset are the marker's sample position.
+        point.Position = marker.Position;
+        point.Id = id++;
+        point.DataChunkId = "data";
+        point.BlockStart = 0;
+        point.ChunkStart = 0;
+        point.SampleOffset = marker.Position;
+        cues.Add(point);
       }
 
       cue = new bwCueChunk((bwCuePoint[])cues.ToArray(typeof(bwCuePoint)));
