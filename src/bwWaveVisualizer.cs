@@ -155,12 +155,12 @@ namespace Wavelib
 			// end and the 200 after the loop start.
 			int halfWindow = (int)(visBounds.Width/2);
 			
-			uint ls = m_sample.Loops[0].Start;
+			uint loopStart = m_sample.Loops[0].Start;
 			// Only the first loop is drawn, so Sample must be present with at least one loop, and
 			// End must be at least halfWindow.
-			long lsLeft = m_sample.Loops[0].Start+halfWindow;
-			long lsRight = m_sample.Loops[0].End-halfWindow;
-			uint le = m_sample.Loops[0].End;
+			long startWindowEnd = m_sample.Loops[0].Start+halfWindow;
+			long endWindowStart = m_sample.Loops[0].End-halfWindow;
+			uint loopEnd = m_sample.Loops[0].End;
 
 			float scaleFactor = 1f;
 
@@ -177,7 +177,7 @@ namespace Wavelib
 			// render loop end
 
 			
-			for(long i=lsRight;i<=le; i++)
+			for(long i=endWindowStart;i<=loopEnd; i++)
 			{
 				// Each 16-bit mono sample is 2 bytes. Adding 32768 maps -32768..32767 onto
 				// 0..65535 before scaling to the height. A value of 0 lands at half height, and
@@ -185,18 +185,17 @@ namespace Wavelib
 				startSample=((int)i * 2);
 				
 				// get newPoint
-				newPointY = BitConverter.ToInt16(m_data.RawData, (int)startSample);
+				newPointY = BitConverter.ToInt16(m_data.RawData, startSample);
 				
 				// plus 32768 for offset
 				newPointY += 32768;
 				
 				// calculate the height (divide by short range, then times height)
-				newPointY = (int)(((float)newPointY/65536f) * visBounds.Height); 
-				newPointX = i;
-				newPointX = (int)((newPointX-lsRight)*scaleFactor)+(int)visBounds.Left;
+				newPointY = (int)((newPointY/65536f) * visBounds.Height); 
+				newPointX = (int)((i-endWindowStart)*scaleFactor)+(int)visBounds.Left;
 				
 				// ensure AddLine does not try and connect the two endpoints
-				if(i-lsRight >= 1)
+				if(i-endWindowStart >= 1)
 					// add a line to our path from the oldpoints to the newpoints
 					gp.AddLine(oldPointX, oldPointY, newPointX, newPointY);
 				
@@ -206,25 +205,24 @@ namespace Wavelib
 			}
 
 			// Draw render loop start
-			for(uint i=ls;i<=lsLeft; i++)
+			for(uint i=loopStart;i<=startWindowEnd; i++)
 			{
 				startSample=(int)i*2;
 				
 				// get newPoint
-				newPointY = BitConverter.ToInt16(m_data.RawData, (int)startSample);
+				newPointY = BitConverter.ToInt16(m_data.RawData, startSample);
 				
 				// plus 32768 for offset
 				newPointY += 32768;
 				
 				// calculate the height (divide by short range, then times height)
-				newPointY = (int)(((float)newPointY/65536f) * visBounds.Height); 
-				newPointX = i;
+				newPointY = (int)((newPointY/65536f) * visBounds.Height); 
 				// The start segment begins at the centre, so the loop end and the loop start meet
 				// on the dashed vertical line.
-				newPointX = (long)((newPointX - ls) * scaleFactor);
+				newPointX = (long)((i - loopStart) * scaleFactor);
 				newPointX+=(int)visBounds.Width / 2;
 				// ensure AddLine does not try and connect the two endpoints
-				if(i-ls >= 1)
+				if(i-loopStart >= 1)
 					// add a line to our path from the oldpoints to the newpoints
 					gp.AddLine(oldPointX, oldPointY, newPointX, newPointY);
 				
@@ -236,8 +234,8 @@ namespace Wavelib
 			
 			Pen p = new Pen(Color.LightGray, 1.1f);
 			p.DashStyle = DashStyle.Dash;
-			g.DrawLine(p,(float)visBounds.Width/2, 0, (float)visBounds.Width/2, visBounds.Height);
-			g.DrawLine(p, 0, (float)visBounds.Height/2, visBounds.Width, (float)visBounds.Height/2);
+			g.DrawLine(p,visBounds.Width/2, 0, visBounds.Width/2, visBounds.Height);
+			g.DrawLine(p, 0, visBounds.Height/2, visBounds.Width, visBounds.Height/2);
 			g.DrawPath(Pens.CornflowerBlue, gp);
 
 			using (Font font = new Font("Tahoma", 8))
@@ -264,23 +262,23 @@ namespace Wavelib
 			// Only the span covered by samples gets the background; past the last sample the area
 			// is left unpainted.
 			using (SolidBrush background = new SolidBrush(Color.FromArgb(240,240,255)))
-				g.FillRectangle(background, 0, 0, (int)(((float)(m_data.NumSamples-XOffset))*XScale), visBounds.Height);
+				g.FillRectangle(background, 0, 0, (int)((m_data.NumSamples-XOffset)*XScale), visBounds.Height);
 			
 			// now we step along the sample data
 			for(int i=XOffset;i<m_data.NumSamples;i+=10) // sample step is 10 for speed
 			{
 				// Only every tenth sample from XOffset is drawn, so peaks in between are skipped.
 				// YScale multiplies from the top edge, not the centre.
-				startSample=(int)i*2;
+				startSample=i*2;
 				
 				// get newPoint
-				newPointY = BitConverter.ToInt16(m_data.RawData, (int)startSample);
+				newPointY = BitConverter.ToInt16(m_data.RawData, startSample);
 				
 				// plus 32768 for offset
 				newPointY += 32768;
 				
 				// calculate the height (divide by short range, then times height)
-				newPointY = (int)(((float)newPointY/65536f) * visBounds.Height); 
+				newPointY = (int)((newPointY/65536f) * visBounds.Height); 
 
 				// time the x axis horizontal offset position (samples) by the xscale for offset correction
 				// only corrected horizontal positional forcus on one axis instead of both.
@@ -302,12 +300,12 @@ namespace Wavelib
 			g.DrawPath(p, gp);
 			gp.Dispose();
 
-			g.DrawLine(p,(float)0, (float)visBounds.Height/2, visBounds.Width, visBounds.Height/2);
+			g.DrawLine(p,0, visBounds.Height/2, visBounds.Width, visBounds.Height/2);
 
 			g.DrawLine(Pens.Black,((m_cursor-XOffset)*XScale),0,((m_cursor-XOffset)*XScale), visBounds.Height);
 			// oldPointX now holds the x of the last drawn sample, marking where the drawn wave
 			// ends.
-			g.DrawLine(p,(float)oldPointX, 0, (float)oldPointX,visBounds.Height);
+			g.DrawLine(p,oldPointX, 0, oldPointX,visBounds.Height);
 
 
 			if(null!=m_sample)
@@ -319,12 +317,10 @@ namespace Wavelib
 					g.DrawLine(Pens.Coral,((m_sample.Loops[i].Start-XOffset)*XScale),0,((m_sample.Loops[i].Start-XOffset)*XScale), visBounds.Height);
 					g.DrawLine(Pens.Coral,((m_sample.Loops[i].End-XOffset)*XScale),0,((m_sample.Loops[i].End-XOffset)*XScale), visBounds.Height);
 				}
-				// For example, XZoom 1.5 shows as 150%.
-				float ZoomToPercentage = 100*XZoom;
-
 				using (Font font = new Font("Tahoma", 8))
 				{
-					g.DrawString(ZoomToPercentage + "%", font, Brushes.Gray, 5, visBounds.Height-20);
+					// For example, XZoom 1.5 shows as 150%.
+					g.DrawString(100*XZoom + "%", font, Brushes.Gray, 5, visBounds.Height-20);
 					g.DrawString(m_waveFile.GetDescription(), font, Brushes.Gray, 50, visBounds.Height-20);
 				}
 			}
