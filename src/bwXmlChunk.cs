@@ -42,8 +42,7 @@ namespace Wavelib
         public void Serialise(BinaryWriter bw)
         {
             // Write Chunk type identifier: "iXML"
-            byte[] b = Encoding.ASCII.GetBytes("iXML");
-            bw.Write(b);
+            bw.Write(Encoding.ASCII.GetBytes("iXML"));
 
             //Determine XML content string
             string xmlstr = m_XmlString;
