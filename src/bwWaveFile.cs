@@ -432,7 +432,7 @@ namespace Wavelib
             {
 
               // See if this marker should be a region - it if it has a 'text' block in the contained ADTL chunks
-              bool foundLabel = false;
+              bool foundText = false;
               uint length = 0;
 
               // A label becomes a region only if an ltxt entry shares its cue id. The region
@@ -441,7 +441,7 @@ namespace Wavelib
               {
                 if (text.CuePointId == chunk.CuePointId)
                 {
-                  foundLabel = true;
+                  foundText = true;
                   length = text.SampleLength;
                   break;
                 }
@@ -451,7 +451,7 @@ namespace Wavelib
               // In this case, it's a region
               if (cuePoint != null)
               {
-                if (foundLabel)
+                if (foundText)
                   Markers.Add(new bwRegion(chunk.Label, cuePoint.SampleOffset, length));
                 else
                   Markers.Add(new bwMarker(chunk.Label, cuePoint.SampleOffset));
@@ -873,9 +873,9 @@ namespace Wavelib
       {
         for (int ch = 0; ch < numChannels; ++ch)
         {
-          // Normalised input is scaled by 32767 so that 1.0 maps to the largest positive 16-bit
-          // value before the result is cast to Int16.
-          Int16 sampleValue = (Int16)Utility.DitherAndRoundSample16Bit(32767 * sampleData[ch][i]);
+          // Normalised input is scaled by Int16.MaxValue so that 1.0 maps to the largest positive
+          // 16-bit value before the result is cast to Int16.
+          Int16 sampleValue = (Int16)Utility.DitherAndRoundSample16Bit(Int16.MaxValue * sampleData[ch][i]);
           w.Write(sampleValue);
         }
       }
